@@ -73,6 +73,8 @@ public class ClrPerf
 		metaData[0] = new SqlMetaData("Product", SqlDbType.NVarChar, ClrPerf.MAXNAME);
 		metaData[1] = new SqlMetaData("Period", SqlDbType.DateTime);
 		metaData[2] = new SqlMetaData("Quantity", SqlDbType.Int);
+		SqlDataRecord record = new SqlDataRecord(metaData);
+		SqlContext.Pipe.SendResultsStart(record);
 
 		while(hasRows)
 		{
@@ -96,7 +98,7 @@ public class ClrPerf
 			#region build cache
 			for (int i = startIndex; i < startIndex + numWeeks; i++)
 			{
-				for (int j = i + 1; j <= i + numWeeks + 1; j++)
+				for (int j = i + 1; j <= startIndex + numWeeks + 1; j++)
 				{
 					Cij[i][j] = GetCij(quantities, i, j, K, productIDs[nCntProducts]);
 				}
@@ -120,12 +122,16 @@ public class ClrPerf
 				lastPeriod = jSeq[i];
 				for (top = 0; i < lastPeriod; )
 					top += quantities[i++];
+				row[0] = productNames[nCntProducts];
 				row[1] = weeks[nextPeriod];
 				row[2] = top;
+				record.SetValues(row);
+				SqlContext.Pipe.SendResultsRow(record);
 			}
 			#endregion
 			nCntProducts++;
 		} // while(hasRows)
+		SqlContext.Pipe.SendResultsEnd();
 		reader.Close();
 		cmd.Dispose();
 		return 0;
