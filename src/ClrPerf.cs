@@ -36,7 +36,7 @@ public class ClrPerf
 		int[] Fk = new int[MAXWEEKS];
 		int[] jSeq = new int[MAXWEEKS];
 		int nCntProducts = 0;
-		int startWeek;
+		int productPID;
 		int startIndex;
 		int currProductID;
 		int[] productIDs = new int[MAXPRODUCTS];
@@ -78,13 +78,13 @@ public class ClrPerf
 
 		while(hasRows)
 		{
-			startWeek = currProductID = reader.GetInt32(0);
+			productPID = currProductID = reader.GetInt32(0);
 			// Week slots start at 1; slot 0 is never filled.
 			int week = 1;
 			quantities = new int[MAXWEEKS];
 			// Rows arrive ordered by PID then WeekDate, so this loop takes one product's
-			// consecutive weeks; startWeek holds that product's PID, not a week.
-			while (currProductID == startWeek)
+			// consecutive weeks, whose PID productPID holds.
+			while (currProductID == productPID)
 			{
 				weeks[week] = reader.GetSqlDateTime(1);				
 				quantities[week] = reader.GetInt32(2);
