@@ -43,7 +43,7 @@ public class ClrPerf
 		SqlChars[] productNames = new SqlChars[MAXPRODUCTS];
 		SqlDataReader reader;
 		bool hasRows = true;
-		int nextPeriod, lastPeriod, top;
+		int nextPeriod, lastPeriod, total;
 		object[] row = new object[3];
 		SqlMetaData[] metaData = new SqlMetaData[3];
 
@@ -114,17 +114,17 @@ public class ClrPerf
 			}
 			#endregion
 			#region send data to pipe
-			// The inner loop advances i to jSeq[i], so each pass covers one production run and top
-			// is that run's total quantity.
+			// The inner loop advances i to jSeq[i], so each pass covers one production run and total
+			// sums that run's quantity.
 			for (int i = startIndex; i < startIndex + numWeeks; )
 			{
 				nextPeriod = i;
 				lastPeriod = jSeq[i];
-				for (top = 0; i < lastPeriod; )
-					top += quantities[i++];
+				for (total = 0; i < lastPeriod; )
+					total += quantities[i++];
 				row[0] = productNames[nCntProducts];
 				row[1] = weeks[nextPeriod];
-				row[2] = top;
+				row[2] = total;
 				record.SetValues(row);
 				SqlContext.Pipe.SendResultsRow(record);
 			}
